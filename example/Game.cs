@@ -35,7 +35,7 @@ public static partial class Game
         }
         Engine.AddResources("Girls", Enumerable.Range(0, 48).Select(i =>
         {
-            var girl = Prefab("Girl" + i);
+            var girl = Prefab("rival" + i);
             girl.AddComponent<SpriteRenderer>();
             girl.tag = "Girl" + (i % 5 + 1);
             return girl;

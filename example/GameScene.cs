@@ -41,7 +41,7 @@ public static partial class Game
         closet.item = Enumerable.Range(0, 9).Select(i =>
         {
             var item = Prefab("item" + i);
-            Add<SpriteRenderer>(item);
+            Add<SpriteRenderer>(item).sprite = new Sprite { name = "item" + i };
             return item;
         }).ToArray();
         closet.objs = new GameObject[9];

@@ -268,13 +268,11 @@ namespace UnityEngine
         public static bool Click(GameObject go)
         {
             if (!go || !go.activeInHierarchy) return false;
-            foreach (var trigger in go.components.OfType<EventTrigger>().ToList())
-                foreach (var entry in trigger.triggers.Where(t => t.eventID == EventTriggerType.PointerDown).ToList())
-                    entry.callback.Invoke(new BaseEventData());
+            var entries = go.components.OfType<EventTrigger>().SelectMany(t => t.triggers).Where(t => t.eventID == EventTriggerType.PointerDown).ToList();
+            foreach (var entry in entries) entry.callback.Invoke(new BaseEventData());
             var s = go.GetComponent<Selectable>();
-            if (s == null || !s.interactable) return false;
-            s.Press();
-            return true;
+            if (s != null && s.interactable) s.Press();
+            return entries.Count > 0 || (s != null && s.interactable);
         }
 
         internal static bool Live(MonoBehaviour m) => !m.Dead && m.gameObject.activeInHierarchy && m.gameObject.InScene;
