@@ -423,9 +423,9 @@ public class controller : MonoBehaviour
 	IEnumerator WinBack(){
 		List<int> lvlist = new List<int>();
 		// Progress is stored as a list of unlocked level numbers. The first win ever creates it as
-		// 0 and 1, whatever the current level.
+		// 0 and the next level, which later wins append the same way.
 		if(!PlayerPrefs.HasKey("levels")){
-			lvlist.Add(0); lvlist.Add(1);
+			lvlist.Add(0); lvlist.Add(level+1);
 			PlayerPrefsX.SetIntArray("levels", lvlist.ToArray());
 			winnew = true;
 		}else{
