@@ -187,7 +187,7 @@ public class MapTests : Play
         Game.Start("MapScene");
         Do("wait 1.5", "click ticketBtn");
         Assert.True(At("ticketBox").activeSelf);
-        Assert.Equal("$0.99", Text(Rows + "refill/buy/price"));
+        Assert.Equal("$1.49", Text(Rows + "refill/buy/price"));
         Assert.Equal("$4.99", Text(Rows + "unlimited/buy/price"));
 
         Do($"click {Rows}refill/buy", $"click {Rows}unlimited/buy");
