@@ -15,6 +15,7 @@ public static partial class Game
         cam.transform.localPosition = new Vector3(0, 0, -8.2f);
         Add<Camera>(cam);
         var m = Add<map>(cam);
+        m.maps = new System.Collections.Generic.List<GameObject>();
         m.maplevels = Obj("maplevels");
         m.Map = Prefab("level");
         var btn = Obj("btn", m.Map);
