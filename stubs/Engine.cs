@@ -188,7 +188,7 @@ namespace UnityEngine
         internal static bool loading, mouseDown, mouseHeld;
         internal static KeyCode? keyDown;
         internal static Vector3 mousePosition;
-        public static int frame;
+        internal static int frame;
         public static bool quit;
         /// <summary>Builds the named scene's objects; all of them exist before any Awake runs.</summary>
         public static Action<string> SceneBuilder;
