@@ -77,8 +77,7 @@ namespace UnityEngine
             components.Add(c);
         }
 
-        public static GameObject Find(string name) =>
-            Engine.roots.ToList().SelectMany(r => Engine.Tree(r, true)).FirstOrDefault(g => g.name == name);
+        public static GameObject Find(string name) => Engine.Active().FirstOrDefault(g => g.name == name);
     }
 
     public class Component : Object
@@ -234,7 +233,7 @@ namespace UnityEngine
         public static void Frame()
         {
             frame++;
-            var all = roots.ToList().SelectMany(r => Tree(r, true)).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            var all = Active().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
             foreach (var m in all.Where(m => !m.started && Live(m)).ToList())
             {
                 m.started = true;
@@ -277,6 +276,9 @@ namespace UnityEngine
 
         internal static bool Live(MonoBehaviour m) => !m.Dead && m.gameObject.activeInHierarchy && m.gameObject.InScene;
 
+        /// <summary>The scene's active objects, root by root, depth first.</summary>
+        internal static IEnumerable<GameObject> Active() => roots.ToList().SelectMany(r => Tree(r, true));
+
         internal static IEnumerable<GameObject> Tree(GameObject g, bool activeOnly)
         {
             if (activeOnly && !g.activeInHierarchy) yield break;
@@ -288,7 +290,7 @@ namespace UnityEngine
         internal static void Enable(GameObject go)
         {
             if (loading || !go.InScene) return;
-            foreach (var m in Tree(go, true).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList()) Wake(m);
+            foreach (var m in go.GetComponentsInChildren<MonoBehaviour>()) Wake(m);
         }
 
         internal static void Wake(MonoBehaviour m)

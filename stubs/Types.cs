@@ -186,8 +186,7 @@ namespace UnityEngine
     public class Camera : Component
     {
         public const float Width = 1280, Height = 720;
-        public static Camera main => Engine.roots.ToList().SelectMany(r => Engine.Tree(r, true))
-            .Where(g => g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
+        public static Camera main => Engine.Active().Where(g => g.tag == "MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
         public Vector3 ScreenToWorldPoint(Vector3 p) =>
             new Vector3(transform.position.x + p.x - Width / 2, transform.position.y + p.y - Height / 2, transform.position.z + p.z);
