@@ -98,6 +98,8 @@ public static partial class Game
     {
         if (!g.activeSelf) return;
         var s = path;
+        var at = g.transform.localPosition;
+        if (at.x != 0 || at.y != 0) s += $" at={at.x:0.##},{at.y:0.##}";
         foreach (var c in g.components)
             s += c switch
             {
