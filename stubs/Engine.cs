@@ -270,9 +270,9 @@ namespace UnityEngine
             var entries = go.components.OfType<EventTrigger>().SelectMany(t => t.triggers).Where(t => t.eventID == EventTriggerType.PointerDown).ToList();
             foreach (var entry in entries) entry.callback.Invoke(new BaseEventData());
             var s = go.GetComponent<Selectable>();
-            bool acts = entries.Count > 0 || (s != null && s.interactable);
-            if (s != null && s.interactable) s.Press();
-            return acts;
+            bool pressed = s != null && s.interactable;
+            if (pressed) s.Press();
+            return entries.Count > 0 || pressed;
         }
 
         internal static bool Live(MonoBehaviour m) => !m.Dead && m.gameObject.activeInHierarchy && m.gameObject.InScene;
