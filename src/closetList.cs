@@ -65,7 +65,9 @@ public class closetList : MonoBehaviour
 
     private void OnEnable()
     {
-        StartCoroutine(ShopBtnEffects());
+        // Start runs the first loop; this starts it again when the closet is shown after the shop.
+        if (anim)
+            StartCoroutine(ShopBtnEffects());
     }
 
     IEnumerator ShopBtnEffects()
@@ -161,6 +163,7 @@ public class closetList : MonoBehaviour
         Toggle[] ts = itemLists.transform.GetChild(i).GetChild(0).GetComponentsInChildren<Toggle>();
         foreach(Toggle tg in ts)
         {
+            tg.onValueChanged.RemoveAllListeners();
             tg.onValueChanged.AddListener(delegate {
                 if (tg.isOn && objs[i] == null)
                 {

@@ -185,7 +185,7 @@ public class hottemp : MonoBehaviour
         if (finger)
             Destroy(finger, 0.5f);
         ld = true;
-        likeBtn.SetActive(true);
+        likeBtn.SetActive(false);
         girllike.SetActive(false);
         vgirllike.SetActive(false);
         yield return new WaitForSeconds(2);

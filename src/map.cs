@@ -18,7 +18,7 @@ public class map : MonoBehaviour
     Vector3 hit_position = Vector3.zero;
     Vector3 current_position = Vector3.zero;
     Vector3 camera_position = Vector3.zero;
-    bool fixcam = true, flag;
+    bool fixcam, flag, chosen;
     Vector3 target_position;
     List<int> lvlist = new List<int>();
     int[] levels;
@@ -90,6 +90,8 @@ public class map : MonoBehaviour
             // checked first and spends no ticket; with neither, the ticket box opens.
             d.transform.GetChild(0).GetComponent<Button>().onClick.AddListener(() =>
             {
+                // Once a level is chosen its chat is on the way, so further taps are ignored.
+                if (chosen) return;
                 if (controller.uticket > 0)
                 {
                     StartCoroutine(InfiniteMapChats(int.Parse(d.name)));
@@ -126,6 +128,7 @@ public class map : MonoBehaviour
             float x = PlayerPrefs.GetFloat("lastposx");
             spot.transform.localPosition = new Vector2(x, spot.transform.localPosition.y);
         }
+        fixcam = true;
 
         if (PlayerPrefs.HasKey("lastmax"))
         {
@@ -170,6 +173,7 @@ public class map : MonoBehaviour
 
     IEnumerator MapChats(int i)
     {
+        chosen = true;
         sound.sd.PlayClick();
 
         yield return new WaitForSeconds(0.2f);
@@ -212,6 +216,7 @@ public class map : MonoBehaviour
 
     IEnumerator InfiniteMapChats(int i)
     {
+        chosen = true;
         sound.sd.PlayClick();
 
         yield return new WaitForSeconds(0.2f);
@@ -359,12 +364,12 @@ public class map : MonoBehaviour
         controller.control.stars.SetActive(false);
     }
 
-    void FixedUpdate()
+    void Update()
     {
         if (fixcam)
         {
-            // Snaps the camera toward the marker once; with SmoothTimeX of 1 the lerp lands
-            // exactly on it.
+            // Snaps the camera toward the marker once it is placed; with SmoothTimeX of 1 the lerp
+            // lands exactly on it.
             transform.position = new Vector3(Mathf.Lerp(transform.position.x, spot.transform.position.x, SmoothTimeX), transform.position.y, transform.position.z);
             fixcam = false;
         }
@@ -400,7 +405,7 @@ public class map : MonoBehaviour
             }
         }
 
-        // Clamping runs every step, including while overlays are open, and pins y to 0 and z to
+        // Clamping runs every frame, including while overlays are open, and pins y to 0 and z to
         // -8.2.
         transform.position = new Vector3(Mathf.Clamp(transform.position.x, minCamPos.x, maxCamPos.x), 0, -8.2f);
     }

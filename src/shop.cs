@@ -325,6 +325,7 @@ public class shop : MonoBehaviour
         noteUI.SetActive(n);
         
         if (noteUI.activeSelf) {
+            noteUI.transform.GetChild(0).GetChild(3).GetComponent<Button>().onClick.RemoveAllListeners();
             noteUI.transform.GetChild(0).GetChild(3).GetComponent<Button>().onClick.AddListener(() => {
                 ShowNoteUI(true);
             });

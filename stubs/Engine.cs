@@ -239,7 +239,6 @@ namespace UnityEngine
                 m.started = true;
                 if (Call(m, "Start") is IEnumerator e) m.StartCoroutine(e);
             }
-            foreach (var m in all) if (m.started && Live(m)) Call(m, "FixedUpdate");
             foreach (var m in all) if (m.started && Live(m)) Call(m, "Update");
             LeanTween.Update();
             foreach (var c in routines.Where(c => !c.endOfFrame && c.at <= time + Epsilon).ToList()) c.Step();

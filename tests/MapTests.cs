@@ -94,6 +94,7 @@ public class MapTests : Play
             if (i <= unlocked) Assert.Equal(i.ToString("00"), Text($"maplevels/{i}/btn/label"));
         }
         Assert.Equal(placed, X("spot"));
+        Assert.Equal(placed, X("Main Camera"));
         Do("wait 0.8");
         Assert.True(moved == placed ? X("spot") == placed : X("spot") > placed && X("spot") < moved);
         Do("wait 0.8");
@@ -108,7 +109,7 @@ public class MapTests : Play
     {
         Saved(("levels", SevenLevels), ("uticket", unlimited), ("ticket", tickets), ("time", Ago(60)));
         Game.Start("MapScene");
-        Do("wait 1.5", "click maplevels/7/btn", "wait 3.3");
+        Do("wait 1.5", "click maplevels/7/btn", "click maplevels/7/btn", "wait 3.3");
         bool spent = tickets != left;
         Assert.Equal(left, controller.ticket);
         Assert.Equal(left, PlayerPrefs.GetInt("ticket"));
@@ -234,7 +235,7 @@ public class MapTests : Play
         controller.winnew = true;
         Game.Start("MapScene");
         Do("wait 1.7", "drag 1000 360 200 360", "wait 1");
-        Assert.Equal(0, X("Main Camera"));
+        Assert.Equal(90, X("Main Camera"));
         Do("click RewardUI/newWin/collect", "drag 200 360 1000 360", "wait 1");
         Assert.Equal(0, X("Main Camera"));
         Do("drag 1000 360 200 360", "wait 6");

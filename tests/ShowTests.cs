@@ -84,10 +84,14 @@ public class ShowTests : Play
         Assert.Equal("item0 item1 item4", Worn());
         Assert.Equal(p[0][0] + p[1][0] + p[4][0], c.totalp);
 
-        Do("click closet/menuList/list/1");
+        Do("click closet/menuList/list/1", "click closet/menuList/list/1");
         Assert.False(At("closet/itemLists/0").activeSelf);
         Assert.Equal(new[] { 0, 1, 5 }, Enumerable.Range(0, 23).Where(i => At("closet/itemLists/1/list/" + i).activeSelf));
-        Do("click closet/itemLists/1/list/5");
+        // Chosen twice, the category still puts on one item a tap: until the frame ends the girl
+        // holds the three default items and the new dress.
+        Assert.True(Engine.Click(At("closet/itemLists/1/list/5")));
+        Assert.Equal(4, At("Girl").transform.childCount);
+        Do("wait 0.02");
         Assert.Equal("Items/1/5 item0 item4", Worn());
         Do("click closet/menuList/list/2", "click closet/itemLists/2/list/0");
         Assert.Equal("Items/2/0 item0 item4", Worn());
@@ -235,6 +239,11 @@ public class ShowTests : Play
         Assert.False(At("hotTemp/pole1").activeSelf || At("hotTemp/pole2").activeSelf);
         Assert.True(At("hotTemp/pole4").activeSelf && At("hotTemp/likeBtn").activeSelf);
         Assert.True(hot.g1 < 0.002f && hot.g2 < 0.002f);
+        // Once the rival's meter is full the like button goes, so a late tap adds nothing.
+        Until(() => hot.g2 >= hot.p2);
+        float late = hot.g1;
+        Do("click hotTemp/likeBtn");
+        Assert.Equal(late, hot.g1);
         Until(() => At("finalTexts").activeSelf);
         Assert.True(Get<finalText>("finalTexts").lose);
     }
