@@ -111,7 +111,7 @@ public class closetList : MonoBehaviour
             buyeds[i] = itemLists.transform.GetChild(i).GetChild(0).GetComponentsInChildren<Toggle>();
             foreach(Toggle b in buyeds[i])
             {
-                if(int.Parse(b.name) >= unumb(i))
+                if(int.Parse(b.name) >= FreeItemCount(i))
                 {
                     b.gameObject.SetActive(false);
                 }
@@ -136,7 +136,7 @@ public class closetList : MonoBehaviour
         }
     }
 
-    private int unumb(int i)
+    private int FreeItemCount(int i)
     {
         if(i ==1 || i == 2 || i ==3)
         {

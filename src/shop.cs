@@ -103,10 +103,10 @@ public class shop : MonoBehaviour
         // doubles its items or listeners.
         if (shoplist.transform.GetChild(i).GetChild(0).transform.childCount <= 0) {
 
-            // The first snumb(i) icons get no item. Each item is named by its index j, which is
-            // used for icons, prices and saved purchases, so prices[i] needs at least
+            // The first FreeItemCount(i) icons get no item. Each item is named by its index j, which
+            // is used for icons, prices and saved purchases, so prices[i] needs at least
             // icons[i].Length entries.
-            for (int j = snumb(i); j < icons[i].Length; j++)
+            for (int j = FreeItemCount(i); j < icons[i].Length; j++)
             {
                 GameObject btemp = Instantiate(itemshop, shoplist.transform.GetChild(i).GetChild(0).transform);
                 btemp.name = j.ToString();
@@ -130,10 +130,10 @@ public class shop : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the first item index shown in each category. Categories 1 to 3 start at 2,
-    /// categories 5 and 8 start at 1, and all others start at 3.
+    /// Returns how many items of each category are free, which is the first item index the shop
+    /// shows. Categories 1 to 3 start at 2, categories 5 and 8 start at 1, and all others start at 3.
     /// </summary>
-    private int snumb(int index) {
+    private int FreeItemCount(int index) {
         if (index == 1 || index == 2 || index == 3) { //bow-band-baby
             return 2;
         }
@@ -146,7 +146,8 @@ public class shop : MonoBehaviour
     }
 
     /// <summary>
-    /// Each price sits at its item index. Entries below snumb for that category are never shown.
+    /// Each price sits at its item index. Entries below FreeItemCount for that category are never
+    /// shown.
     /// </summary>
     void GetPriceItems() {
         //price
