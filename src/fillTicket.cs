@@ -71,8 +71,8 @@ public class fillTicket : MonoBehaviour
         // makes Convert.ToInt64 throw.
         long x = System.Convert.ToInt64(PlayerPrefs.GetString("time"));
 
-        System.DateTime funct = System.DateTime.FromBinary(x);
-        System.TimeSpan diff = dt.Subtract(funct);
+        System.DateTime saved = System.DateTime.FromBinary(x);
+        System.TimeSpan diff = dt.Subtract(saved);
         // Example: 4000 s elapsed gives 2 tickets and 1800 - (4000 - 3600) = 1400 s left on the
         // timer.
         int totaltime = (int)System.Math.Round(diff.TotalSeconds);

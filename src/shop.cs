@@ -12,7 +12,7 @@ using UnityEngine.EventSystems;
 /// </summary>
 public class shop : MonoBehaviour
 {
-    //menubuttomn
+    //menu buttons
     public GameObject menuBtns;
     public GameObject shoplist;
     public GameObject shopBtn;
@@ -55,10 +55,10 @@ public class shop : MonoBehaviour
         yield return new WaitForEndOfFrame();
         //set button list in menu
         for (int i = 0; i < controller.control.itemBtnImg.Length; i++) {
-            GameObject menubtns = Instantiate(shopBtn, menuBtns.transform.GetChild(0).transform);
-            menubtns.GetComponent<Image>().sprite = controller.control.itemBtnImg[i];
+            GameObject categoryBtn = Instantiate(shopBtn, menuBtns.transform.GetChild(0).transform);
+            categoryBtn.GetComponent<Image>().sprite = controller.control.itemBtnImg[i];
             // The index stored in the name is parsed back when the button is clicked.
-            menubtns.name = i.ToString();;
+            categoryBtn.name = i.ToString();
         }
         
 
@@ -108,10 +108,10 @@ public class shop : MonoBehaviour
             // icons[i].Length entries.
             for (int j = FreeItemCount(i); j < icons[i].Length; j++)
             {
-                GameObject btemp = Instantiate(itemshop, shoplist.transform.GetChild(i).GetChild(0).transform);
-                btemp.name = j.ToString();
-                btemp.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = icons[i][j];
-                btemp.transform.GetChild(1).GetChild(1).GetComponent<TextMeshProUGUI>().text = prices[i][j].ToString();
+                GameObject itemBtn = Instantiate(itemshop, shoplist.transform.GetChild(i).GetChild(0).transform);
+                itemBtn.name = j.ToString();
+                itemBtn.transform.GetChild(0).GetChild(0).GetComponent<Image>().sprite = icons[i][j];
+                itemBtn.transform.GetChild(1).GetChild(1).GetComponent<TextMeshProUGUI>().text = prices[i][j].ToString();
             }
             ibuts[i] = shoplist.transform.GetChild(i).GetChild(0).GetComponentsInChildren<Button>();
 
@@ -198,10 +198,10 @@ public class shop : MonoBehaviour
     /// </summary>
     void SetBoughtItems(int i) {
         if (PlayerPrefs.HasKey(i.ToString())) {
-            int[] tood = PlayerPrefsX.GetIntArray(i.ToString());
+            int[] bought = PlayerPrefsX.GetIntArray(i.ToString());
             foreach (Button b in ibuts[i])
             {
-                if (tood.Contains(int.Parse(b.transform.parent.name))) {
+                if (bought.Contains(int.Parse(b.transform.parent.name))) {
                     b.GetComponent<Image>().sprite = buyBSprites[1];
                     b.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "CHECK CLOSET";  
                     b.transform.GetChild(0).GetComponent<TextMeshProUGUI>().fontSize = 8;   
@@ -244,11 +244,11 @@ public class shop : MonoBehaviour
         b.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "";   
         b.interactable = false; 
 
-        EventTrigger banim = b.gameObject.AddComponent<EventTrigger>();
+        EventTrigger trigger = b.gameObject.AddComponent<EventTrigger>();
         EventTrigger.Entry entry = new EventTrigger.Entry();
         entry.eventID = EventTriggerType.PointerDown;
         entry.callback.AddListener((data) => { ShowNoteUI(false); });
-        banim.triggers.Add(entry);
+        trigger.triggers.Add(entry);
     }
 
     /// <summary>
