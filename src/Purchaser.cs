@@ -48,12 +48,12 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     }
 
     public void GetPrices() {
-        price[0] = m_StoreController.products.WithID("com.draretia.princessshow.buy500").metadata.localizedPriceString;
-        price[1] = m_StoreController.products.WithID("com.draretia.princessshow.buy1200").metadata.localizedPriceString;
-        price[2] = m_StoreController.products.WithID("com.draretia.princessshow.buy2800").metadata.localizedPriceString;
-        price[3] = m_StoreController.products.WithID("com.draretia.princessshow.buy6500").metadata.localizedPriceString;
-        fillprice = m_StoreController.products.WithID("com.draretia.princessshow.fillticket").metadata.localizedPriceString;
-        unlimitprice = m_StoreController.products.WithID("com.draretia.princessshow.unlimitticket").metadata.localizedPriceString;
+        price[0] = m_StoreController.products.WithID(BUY500GEMS).metadata.localizedPriceString;
+        price[1] = m_StoreController.products.WithID(BUY1200GEMS).metadata.localizedPriceString;
+        price[2] = m_StoreController.products.WithID(BUY2800GEMS).metadata.localizedPriceString;
+        price[3] = m_StoreController.products.WithID(BUY6500GEMS).metadata.localizedPriceString;
+        fillprice = m_StoreController.products.WithID(FILLTICKET).metadata.localizedPriceString;
+        unlimitprice = m_StoreController.products.WithID(UNLIMITTICKET).metadata.localizedPriceString;
 
     }
 

@@ -346,8 +346,8 @@ public class controller : MonoBehaviour
 		yield return new WaitForSeconds(1);
 		// hottemp reads these fractions as bar fills and is expected to report back through
 		// FinishHotTemp.
-		hotTemp.GetComponent<hottemp>().p1 = (float)totalg/(float)finalp;
-		hotTemp.GetComponent<hottemp>().p2 = (float)totalv/(float)finalp;
+		hotTemp.GetComponent<hottemp>().p1 = (float)totalg/finalp;
+		hotTemp.GetComponent<hottemp>().p2 = (float)totalv/finalp;
 	}
 
 

@@ -33,10 +33,10 @@ namespace TMPro.Examples
                       tmpComponent.fontSize = 96;
                       tmpComponent.text = "@";        
                       tmpComponent.color = new Color32(
-                          (byte) 255,
-                          (byte) 255,
-                          (byte) 0,
-                          (byte) 255);
+                          255,
+                          255,
+                          0,
+                          255);
                     } 
                     else // TextMesh Component
                     {
@@ -51,10 +51,10 @@ namespace TMPro.Examples
                         textMesh.anchor = TextAnchor.MiddleCenter;
                         textMesh.fontSize = 96;
                         textMesh.color = new Color32(
-                            (byte) 255,
-                            (byte) 255,
-                            (byte) 0,
-                            (byte) 255);
+                            255,
+                            255,
+                            0,
+                            255);
                         textMesh.text = "@";
                 }
             }
