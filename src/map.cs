@@ -47,7 +47,7 @@ public class map : MonoBehaviour
             maps.Add(inst);
         }
 
-        List<GameObject> unmaps = new List<GameObject>();
+        List<GameObject> unlocked = new List<GameObject>();
         
 
         if (PlayerPrefs.HasKey("levels"))
@@ -57,24 +57,24 @@ public class map : MonoBehaviour
             levels = PlayerPrefsX.GetIntArray("levels");
             for (int i = 0; i < levels.Length; i++)
             {
-                unmaps.Add(maps[i]);
+                unlocked.Add(maps[i]);
             }
         }
         else
         {
-            unmaps.Add(maps[0]);
+            unlocked.Add(maps[0]);
         }
 
         yield return new WaitForEndOfFrame();
 
-        // lvlist holds 0..unmaps.Count-1, so lvlist.Max()+1 is the number of the last unlocked
+        // lvlist holds 0..unlocked.Count-1, so lvlist.Max()+1 is the number of the last unlocked
         // level; with three unlocked it is 2, marking level 3.
-        for (int l = 0; l < unmaps.Count; l++)
+        for (int l = 0; l < unlocked.Count; l++)
         {
             lvlist.Add(l);
         }
 
-        foreach (GameObject d in unmaps)
+        foreach (GameObject d in unlocked)
         {
             // Only the furthest unlocked button gets its extra child shown.
             if (int.Parse(d.name) == lvlist.Max() + 1)
@@ -116,11 +116,11 @@ public class map : MonoBehaviour
         // chosen level wins over that.
         if (!PlayerPrefs.HasKey("levels") && !PlayerPrefs.HasKey("lastposx"))
         {
-            spot.transform.localPosition = new Vector2(unmaps[lvlist.Min()].transform.localPosition.x, spot.transform.localPosition.y);
+            spot.transform.localPosition = new Vector2(unlocked[lvlist.Min()].transform.localPosition.x, spot.transform.localPosition.y);
         }
         else if (PlayerPrefs.HasKey("levels") && !PlayerPrefs.HasKey("lastposx"))
         {
-            spot.transform.localPosition = new Vector2(unmaps[lvlist.Min()].transform.localPosition.x, spot.transform.localPosition.y);
+            spot.transform.localPosition = new Vector2(unlocked[lvlist.Min()].transform.localPosition.x, spot.transform.localPosition.y);
             StartCoroutine(MoveSpot());
         }
         else if (PlayerPrefs.HasKey("lastposx"))
@@ -191,10 +191,10 @@ public class map : MonoBehaviour
         // Saving the current furthest level lets the next Start tell whether a new level unlocked.
         PlayerPrefs.SetInt("lastmax", lvlist.Max());
 
-        GameObject tmp = Instantiate(ticketicon);
-        tmp.transform.position = ticketBtn.transform.GetChild(0).GetChild(0).position;
-        LeanTween.move(tmp, spot.transform.position, 1f).setEase(LeanTweenType.easeOutSine);
-        Destroy(tmp, 1.2f);
+        GameObject icon = Instantiate(ticketicon);
+        icon.transform.position = ticketBtn.transform.GetChild(0).GetChild(0).position;
+        LeanTween.move(icon, spot.transform.position, 1f).setEase(LeanTweenType.easeOutSine);
+        Destroy(icon, 1.2f);
 
         yield return new WaitForSeconds(1.5f);
 
@@ -228,10 +228,10 @@ public class map : MonoBehaviour
         PlayerPrefs.SetFloat("lastposx", spot.transform.localPosition.x);
         PlayerPrefs.SetInt("lastmax", lvlist.Max());
 
-        GameObject tmp = Instantiate(ticketicon);
-        tmp.transform.position = ticketBtn.transform.GetChild(0).GetChild(0).position;
-        LeanTween.move(tmp, spot.transform.position, 1f).setEase(LeanTweenType.easeOutSine);
-        Destroy(tmp, 1.2f);
+        GameObject icon = Instantiate(ticketicon);
+        icon.transform.position = ticketBtn.transform.GetChild(0).GetChild(0).position;
+        LeanTween.move(icon, spot.transform.position, 1f).setEase(LeanTweenType.easeOutSine);
+        Destroy(icon, 1.2f);
 
         yield return new WaitForSeconds(2.5f);
 
